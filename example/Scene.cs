@@ -25,6 +25,7 @@ public class Scene {
 	public static Scene Build(){
 		Engine.NewScene();
 		ParseBackend.Clear();
+		ParseManager.instance = null; // a fresh start of the game
 		var s = new Scene();
 
 		s.dm = new GameObject("DataManager").AddComponent<DataManager>();

@@ -85,6 +85,11 @@ public class ParseManager : MonoBehaviour
         {
             instance = this;
         }
+        else
+        {
+            Destroy(gameObject);
+            return;
+        }
         DontDestroyOnLoad(gameObject);
         config = ParseConfig.CurrentConfig;
 
@@ -168,6 +173,7 @@ public class ParseManager : MonoBehaviour
                         Log.Green("PM: Logged as Anonymous user after signup");
                         _loggedAsAnon = true;
                         UpdUserProgress();
+                        LoadLevelsFileFromServer();
                     }
                     else
                         Debug.Log("PM: Cannot login with Anonymous user after signup,- " + loginTask2.Exception.ToString());
@@ -452,13 +458,12 @@ public class ParseManager : MonoBehaviour
             updated = true;
         while (!updated)
         {
-            obj.SaveAsync().ContinueWith(t =>
+            Task userSaveTask = obj.SaveAsync();
+            yield return new WaitUntil(() => userSaveTask.IsCompleted);
+            if (!userSaveTask.IsFaulted)
             {
-                if (!t.IsFaulted)
-                {
-                    updated = true;
-                }
-            });
+                updated = true;
+            }
             if (!updated)
                 yield return new WaitForSeconds(10f);
         }
@@ -507,7 +512,7 @@ public class ParseManager : MonoBehaviour
         WWW textRequest = new WWW(url);
         yield return textRequest;
 
-        if (textRequest.isDone)
+        if (textRequest.isDone && string.IsNullOrEmpty(textRequest.error))
         {
             dm.levelsFileIndex = ver;
             dm.UpdateLevels(textRequest.text);
@@ -515,6 +520,7 @@ public class ParseManager : MonoBehaviour
         else {
             Log.Green("PM: Error loading new levels file");
         }
+        textRequest.Dispose();
 
     }
     #endregion
@@ -554,7 +560,7 @@ public class ParseManager : MonoBehaviour
 
     IEnumerator SavePurchaseObjectToUser(ParseUser user, ParseObject purchaseObject)
     {
-        if (_savingPurchaseObject)
+        while (_savingPurchaseObject)
         {
             yield return new WaitForSeconds(10);
         }

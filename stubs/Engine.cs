@@ -47,6 +47,9 @@ namespace UnityEngine
 
         internal static void Add(MonoBehaviour b) { behaviours.Add(b); }
 
+        // A destroyed object's behaviours leave the frame loop.
+        internal static void Destroy(GameObject obj) { behaviours.RemoveAll(b => b.gameObject == obj); }
+
         internal static Coroutine StartCoroutine(IEnumerator routine)
         {
             var c = new Coroutine(routine);
@@ -88,6 +91,7 @@ namespace UnityEngine
     public class Object
     {
         public static void DontDestroyOnLoad(Object target) { }
+        public static void Destroy(Object obj) { Engine.Destroy((GameObject)obj); }
     }
 
     public class GameObject : Object

@@ -136,7 +136,7 @@ namespace UnityEngine
     }
 
     // Reads a file:// or http:// URL; done when the text has come or the read has failed.
-    public class WWW
+    public class WWW : IDisposable
     {
         readonly Task<string> request;
 
@@ -155,6 +155,8 @@ namespace UnityEngine
 
         public bool isDone { get { return request.IsCompleted; } }
         public string text { get { return request.IsCompletedSuccessfully ? request.Result : ""; } }
+        public string error { get { return request.IsFaulted ? request.Exception.InnerException.Message : null; } }
+        public void Dispose() { }
     }
 
     public class SerializeField : Attribute { }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -36,14 +37,14 @@ public class BackendTests {
 	}
 
 	[Fact]
-	public void LoginAnon_NewDevice_SignsUpLogsInSyncsAndFetchesConfig(){
+	public void LoginAnon_NewDevice_SignsUpLogsInSyncsAndFetchesConfigAndLevels(){
 		LoginAnon();
 
 		Assert.True(s.pm.LoggedAsAnon);
 		Assert.Equal(SystemInfo.deviceUniqueIdentifier, ParseUser.CurrentUser.Username);
 		Assert.Equal("1,0,0", StoredUser().Get<string>("Guns"));
 		Assert.Equal(75, s.dm.skipCost);
-		Assert.Null(s.dm.levelsFile);
+		Assert.Equal(2, s.dm.levelsFileIndex);
 	}
 
 	[Fact]
@@ -73,6 +74,16 @@ public class BackendTests {
 		LoginAnon();
 
 		Assert.True(s.pm.LoggedAsAnon);
+		Assert.Null(s.dm.levelsFile);
+	}
+
+	[Fact]
+	public void LevelsFile_DownloadFails_KeepsVersionAndLevels(){
+		File.Delete(Stored("Levels", s.pm.levelsFileObjectID).Get<ParseFile>("LevelsFile").Url.LocalPath);
+		DeviceUserOnBackend("ANON_USER_PASSWORD");
+		LoginAnon();
+
+		Assert.Equal(0, s.dm.levelsFileIndex);
 		Assert.Null(s.dm.levelsFile);
 	}
 
@@ -151,7 +162,8 @@ public class BackendTests {
 		ParseUser.CurrentUser["GlobalScore"] = 40;
 		ParseUser.CurrentUser.SaveAsync();
 
-		// The same player on a second device.
+		// The same player on a second device, then a third.
+		ParseManager.instance = null;
 		var pm2 = new GameObject("ParseManager2").AddComponent<ParseManager>();
 		Engine.Run(0.1f);
 		pm2.LoginWithFacebookUser("1000001", "token");
@@ -159,6 +171,7 @@ public class BackendTests {
 		Assert.Equal(40, s.dm.bestScore);
 
 		s.dm.bestScore = 90;
+		ParseManager.instance = null;
 		var pm3 = new GameObject("ParseManager3").AddComponent<ParseManager>();
 		Engine.Run(0.1f);
 		pm3.LoginWithFacebookUser("1000001", "token");
