@@ -421,20 +421,20 @@ public class ParseManager : MonoBehaviour
         List<int> newLvls = new List<int>();
         for (int i = 0; i < dm.allLvls.Count; i++) //merge, choose bigger
         {
-            int localGun = dm.allLvls[i];
-            int serverGun = i < serverLvls.Length ? int.Parse(serverLvls[i]) : -1;
-            if (localGun > serverGun)
+            int localLvl = dm.allLvls[i];
+            int serverLvl = i < serverLvls.Length ? int.Parse(serverLvls[i]) : -1;
+            if (localLvl > serverLvl)
             {
-                newLvls.Add(localGun);
+                newLvls.Add(localLvl);
             }
             else
             {
-                newLvls.Add(serverGun);
+                newLvls.Add(serverLvl);
             }
         }
-        var gunsStr = newLvls.Select(i => i.ToString()).ToArray();
+        var lvlsStr = newLvls.Select(i => i.ToString()).ToArray();
         dm.allLvls = newLvls;
-        return string.Join(",", gunsStr);
+        return string.Join(",", lvlsStr);
     }
 
     IEnumerator SaveObjectRoutine(ParseObject obj)
