@@ -69,13 +69,13 @@ public class ParseManager : MonoBehaviour
     private bool _tryingToLoginWithFB;
     private string _fbID;
     
-    private const string kParseGloablDataCacheKey = "ParseGlobalDataCache";
+    private const string kParseGlobalDataCacheKey = "ParseGlobalDataCache";
     private const string kParseFriendsDataCacheKey = "ParseFriendsDataCache";
     
     private bool _gotProgress;
     public bool GotProgress { get { return _gotProgress; } }
     private int[] _playersByPage;
-    private bool _gotConfing = false;
+    private bool _gotConfig = false;
     private bool _savingPurchaseObject;
 
     #region Unity
@@ -248,7 +248,7 @@ public class ParseManager : MonoBehaviour
         }
         yield return null;
 
-        if(!_gotConfing)
+        if(!_gotConfig)
         {
             UpdateParseConfigFromServer();
         }
@@ -272,7 +272,7 @@ public class ParseManager : MonoBehaviour
         }
         Log.Green("PM: AddNewUserData()");
 
-        yield return StartCoroutine(CreateNewParseObjectCorutine(user));
+        yield return StartCoroutine(CreateNewParseObjectCoroutine(user));
         user[kFBIDParseKey] = _fbID;
 
         UpdUserProgress();
@@ -311,7 +311,7 @@ public class ParseManager : MonoBehaviour
         yield return null;
     }
 
-    IEnumerator CreateNewParseObjectCorutine(ParseUser user)
+    IEnumerator CreateNewParseObjectCoroutine(ParseUser user)
     {
         Log.Green("PM: New");
         if (user != null && user.IsAuthenticated)
@@ -478,11 +478,11 @@ public class ParseManager : MonoBehaviour
 
         if (user != null && user.IsAuthenticated)
         {
-            StartCoroutine(LoadLevelsFileFromServerCorutine());
+            StartCoroutine(LoadLevelsFileFromServerCoroutine());
         }
     }
 
-    IEnumerator LoadLevelsFileFromServerCorutine()
+    IEnumerator LoadLevelsFileFromServerCoroutine()
     {
         var query = ParseObject.GetQuery("Levels");
         var task = query.GetAsync(levelsFileObjectID);
@@ -603,7 +603,7 @@ public class ParseManager : MonoBehaviour
                 _fetchingConfig = false;
                 Log.Green("PM: Game config object loaded");
                 config = t.Result;
-                _gotConfing = true;
+                _gotConfig = true;
                 UseConfig();
             }
             else

@@ -13,7 +13,7 @@ public class Weapon : MonoBehaviour
     SpriteRenderer sr;
 
     bool active;
-    bool paranted;
+    bool parented;
 
     private Vector3 pushDownVector = new Vector3(0, -0.01f, 0);
     private Vector3 rotVector = new Vector3(0, 0, 1480);
@@ -73,7 +73,7 @@ public class Weapon : MonoBehaviour
         if (otherLayer == 8 && active) // Circle
         {
             tr.parent = other.transform;
-            paranted = true;
+            parented = true;
 
             gc.WeaponOnCircle();
 
@@ -119,7 +119,7 @@ public class Weapon : MonoBehaviour
 
             // Detach from the circle so the tumble moves in world space instead of turning with
             // it.
-            if (paranted)
+            if (parented)
             {
                 tr.parent = null;
             }
